@@ -1,0 +1,82 @@
+using Microsoft.Office.Interop.Excel;
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+public class ExcelWrapper
+{
+    public Application application = null;
+    public Workbooks workbooks = null;
+    public Workbook workbook = null;
+
+    public Dictionary<string, Worksheet> Sheets { get; private set; }
+
+    public ExcelWrapper()
+    {
+        Sheets = new Dictionary<string, Worksheet>();
+    }
+
+    public void Open(string filePath, bool visible = true)
+    {
+        // Only one Excel instance per wrapper; a second Open before Close would orphan the running
+        // process.
+        if (application != null)
+        {
+            throw new Exception("Excelを未解放の状態で起動できません。メモリリーク防止のため処理を中断します。");
+        }
+
+        // Creates Excel through its COM class id rather than a typed constructor.
+        Type type = Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"));
+        application = (Application)Activator.CreateInstance(type);
+        application.Visible = visible;
+
+        workbooks = application.Workbooks;
+        workbook = workbooks.Open(filePath);
+
+        Sheets sheets = workbook.Sheets;
+        foreach (Worksheet sheet in sheets)
+        {
+            Sheets[sheet.Name] = sheet;
+        }
+        // The Sheets collection is a separate COM reference and is released here; the worksheets
+        // kept in the dictionary stay live until Close.
+        Marshal.ReleaseComObject(sheets);
+    }
+
+    public void Close()
+    {
+        if (workbook != null)
+        {
+            ((_Workbook)workbook).Close(false);
+            Marshal.ReleaseComObject(workbook);
+            workbook = null;
+        }
+
+        if (workbooks != null)
+        {
+            Marshal.ReleaseComObject(workbooks);
+            workbooks = null;
+        }
+
+        if (application != null)
+        {
+            application.Quit();
+            Marshal.ReleaseComObject(application);
+            application = null;
+        }
+
+        // Collecting twice lets finalizers of leftover COM wrappers (such as the cached
+        // worksheets) run so the Excel process can exit.
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+
+        Sheets.Clear();
+    }
+
+    public void Save()
+    {
+        workbook.Save();
+    }
+}
