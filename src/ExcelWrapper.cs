@@ -2,6 +2,7 @@ using Microsoft.Office.Interop.Excel;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using Application = Microsoft.Office.Interop.Excel.Application;
 
 public class ExcelWrapper
 {

@@ -304,14 +304,14 @@ internal class TestRunner
                     break;
                 }
 
-                // Which cases run depends on the retest setting. Unless runs only rows with no
+                // Which cases run depends on the retest setting. Undone runs only rows with no
                 // code in column 4, NotOk runs any row not marked "OK", and Always runs every row.
                 form.Log(("テストケース開始" + "|" + testCaseId));
 
                 // ■テストの実行
                 // 実行状態に応じて再試行を考慮し、テスト続行の要否を判定する
 
-                if ((form.retestType == Form1.RetestType.Unless && string.IsNullOrEmpty(testClosingCode))
+                if ((form.retestType == Form1.RetestType.Undone && string.IsNullOrEmpty(testClosingCode))
                     || (form.retestType == Form1.RetestType.NotOk && testClosingCode != "OK")
                     || (form.retestType == Form1.RetestType.Always))
                 {
@@ -529,7 +529,7 @@ internal class TestRunner
                             Timeout = form.timeoutMs
                         });
                     }
-                    catch (Microsoft.Playwright.TimeoutException)
+                    catch (System.TimeoutException)
                     {
                         // タイムアウト=「指定の要素が見つかりません」という内容で結果を返す
                         await CreateEvidence("ターゲット要素が見つかりません");
@@ -628,7 +628,7 @@ internal class TestRunner
                             Timeout = form.timeoutMs
                         });
                     }
-                    catch (Microsoft.Playwright.TimeoutException)
+                    catch (System.TimeoutException)
                     {
                         failed = 1;
                     }
@@ -665,7 +665,7 @@ internal class TestRunner
                             Timeout = form.timeoutMs
                         });
                     }
-                    catch (Microsoft.Playwright.TimeoutException)
+                    catch (System.TimeoutException)
                     {
                         failed = 1;
                     }
@@ -1053,7 +1053,7 @@ internal class TestRunner
             string currentTimeStampString = DateTime.Now.ToString("yyyyMMdd_HHmmss_fff");
 
             // Output is UTF-8, so Japanese HTML and captions are kept intact.
-            await File.WriteAllTextAsync(
+            File.WriteAllText(
                 Path.Combine(currentEvdSubFolderPath, currentTimeStampString + "_" + caption + ".txt"),
                 description,
                 System.Text.Encoding.UTF8

@@ -333,7 +333,6 @@ namespace WebTesterPlaywright
             textBoxLog.Location = new Point(402, 12);
             textBoxLog.Multiline = true;
             textBoxLog.Name = "textBoxLog";
-            textBoxLog.PlaceholderText = "ログ、および説明が表示されます";
             textBoxLog.ScrollBars = ScrollBars.Vertical;
             textBoxLog.Size = new Size(426, 348);
             textBoxLog.TabIndex = 5;

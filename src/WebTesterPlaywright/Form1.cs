@@ -113,7 +113,6 @@ namespace WebTesterPlaywright
             using (var fbd = new FolderBrowserDialog())
             {
                 fbd.Description = "エビデンスフォルダを選択してください";
-                fbd.UseDescriptionForTitle = true;
                 fbd.ShowNewFolderButton = true;
 
                 if (fbd.ShowDialog() == DialogResult.OK)

@@ -120,4 +120,145 @@ namespace Microsoft.Office.Interop.Excel
             get;
         }
     }
+
+    [ComImport()]
+    [Guid("000208D5-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface _Application
+    {
+        [SpecialName]
+        void _VtblGap1_45(); // .NET によって内部用に予約されています。そのメソッドのシグネチャを展開しないでください。
+        [DispId(572)]
+        Workbooks Workbooks
+        {
+            [DispId(572)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+        [SpecialName]
+        void _VtblGap2_24(); // .NET によって内部用に予約されています。そのメソッドのシグネチャを展開しないでください。
+        [DispId(139)]
+        string Caption
+        {
+            [DispId(139)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+            [DispId(139)]
+            [param: In]
+            [param: MarshalAs(UnmanagedType.BStr)]
+            set;
+        }
+        [SpecialName]
+        void _VtblGap3_151(); // .NET によって内部用に予約されています。そのメソッドのシグネチャを展開しないでください。
+        [DispId(302)]
+        void Quit();
+        [SpecialName]
+        void _VtblGap4_51(); // .NET によって内部用に予約されています。そのメソッドのシグネチャを展開しないでください。
+        [DispId(558)]
+        bool Visible
+        {
+            [LCIDConversion(0)]
+            [DispId(558)]
+            get;
+            [LCIDConversion(0)]
+            [DispId(558)]
+            [param: In]
+            set;
+        }
+    }
+
+    // CoClass: Application (CLSID 00024500-0000-0000-C000-000000000046)
+    [ComImport()]
+    [Guid("000208D5-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface Application : _Application
+    {
+    }
+
+    // CoClass: Workbook
+    [ComImport()]
+    [Guid("000208DA-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface Workbook : _Workbook
+    {
+    }
+
+    [ComImport()]
+    [Guid("000208D8-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface _Worksheet
+    {
+        [SpecialName]
+        void _VtblGap1_11(); // .NET によって内部用に予約されています。そのメソッドのシグネチャを展開しないでください。
+        [DispId(110)]
+        string Name
+        {
+            [DispId(110)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+            [DispId(110)]
+            [param: In]
+            [param: MarshalAs(UnmanagedType.BStr)]
+            set;
+        }
+        [SpecialName]
+        void _VtblGap2_32(); // .NET によって内部用に予約されています。そのメソッドのシグネチャを展開しないでください。
+        [DispId(238)]
+        Range Cells
+        {
+            [DispId(238)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+    }
+
+    // CoClass: Worksheet
+    [ComImport()]
+    [Guid("000208D8-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface Worksheet : _Worksheet
+    {
+    }
+
+    /// <summary>
+    /// Dispatch-only, so members are called by DISPID and need no vtable gaps. The default member
+    /// returns the cell as a late-bound object, so callers write Cells[row, col].Text.
+    /// </summary>
+    [ComImport()]
+    [InterfaceType(2)]
+    [Guid("00020846-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface Range
+    {
+        [DispId(0)]
+        [IndexerName("_Default")]
+        dynamic this[[In][Optional][MarshalAs(UnmanagedType.Struct)] object RowIndex, [In][Optional][MarshalAs(UnmanagedType.Struct)] object ColumnIndex]
+        {
+            [DispId(0)]
+            [return: MarshalAs(UnmanagedType.Struct)]
+            get;
+            [DispId(0)]
+            [param: In]
+            [param: MarshalAs(UnmanagedType.Struct)]
+            set;
+        }
+        [DispId(138)]
+        object Text
+        {
+            [DispId(138)]
+            [return: MarshalAs(UnmanagedType.Struct)]
+            get;
+        }
+        [DispId(6)]
+        object Value
+        {
+            [DispId(6)]
+            [return: MarshalAs(UnmanagedType.Struct)]
+            get;
+            [DispId(6)]
+            [param: In]
+            [param: MarshalAs(UnmanagedType.Struct)]
+            set;
+        }
+    }
 }
