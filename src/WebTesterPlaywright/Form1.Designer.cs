@@ -342,6 +342,8 @@ namespace WebTesterPlaywright
             AutoScaleDimensions = new SizeF(7F, 15F);
             AutoScaleMode = AutoScaleMode.Font;
             ClientSize = new Size(840, 372);
+            // AutoScaleDimensionsの基準である.NET 6以降の既定フォント(net48の既定はMicrosoft Sans Serif 8.25pt)
+            Font = new Font("Segoe UI", 9F);
             Controls.Add(textBoxLog);
             Controls.Add(groupBox3);
             Controls.Add(groupBox2);
