@@ -26,9 +26,8 @@ public class ExcelWrapper
             throw new Exception("Excelを未解放の状態で起動できません。メモリリーク防止のため処理を中断します。");
         }
 
-        // Creates Excel through its COM class id rather than a typed constructor.
-        Type type = Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"));
-        application = (Application)Activator.CreateInstance(type);
+        // Creates Excel by its ProgID, so whatever is registered as Excel.Application is started.
+        application = (Application)Microsoft.VisualBasic.Interaction.CreateObject("Excel.Application");
         application.Visible = visible;
 
         workbooks = application.Workbooks;
@@ -41,7 +40,7 @@ public class ExcelWrapper
         }
         // The Sheets collection is a separate COM reference and is released here; the worksheets
         // kept in the dictionary stay live until Close.
-        Marshal.ReleaseComObject(sheets);
+        if (Marshal.IsComObject(sheets)) Marshal.ReleaseComObject(sheets);
     }
 
     public void Close()
@@ -49,20 +48,20 @@ public class ExcelWrapper
         if (workbook != null)
         {
             ((_Workbook)workbook).Close(false);
-            Marshal.ReleaseComObject(workbook);
+            if (Marshal.IsComObject(workbook)) Marshal.ReleaseComObject(workbook);
             workbook = null;
         }
 
         if (workbooks != null)
         {
-            Marshal.ReleaseComObject(workbooks);
+            if (Marshal.IsComObject(workbooks)) Marshal.ReleaseComObject(workbooks);
             workbooks = null;
         }
 
         if (application != null)
         {
             application.Quit();
-            Marshal.ReleaseComObject(application);
+            if (Marshal.IsComObject(application)) Marshal.ReleaseComObject(application);
             application = null;
         }
 

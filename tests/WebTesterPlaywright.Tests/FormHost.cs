@@ -5,25 +5,40 @@ using WebTesterPlaywright;
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// プログラムと同じように、STAスレッドのメッセージループでForm1を動かします
+/// プログラムと同じように、STAスレッドのメッセージループでForm1を動かします。
+/// MonoのWinFormsは非同期の続きを最初のUIスレッドへ送るため、UIスレッドはテスト全体で1つです。
 /// </summary>
 public sealed class FormHost : IDisposable
 {
-    public Form1 Form { get; private set; }
-    private readonly Thread thread;
+    private static readonly Control UiThread = StartUiThread();
+
+    private static Control StartUiThread()
+    {
+        Control control = null;
+        var ready = new ManualResetEventSlim();
+        var thread = new Thread(() =>
+        {
+            control = new Control();
+            control.CreateControl();
+            ready.Set();
+            Application.Run();
+        }) { IsBackground = true };
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+        ready.Wait();
+        return control;
+    }
+
+    public Form1 Form { get; }
 
     public FormHost()
     {
-        var shown = new ManualResetEventSlim();
-        thread = new Thread(() =>
+        Form = (Form1)UiThread.Invoke(new Func<Form1>(() =>
         {
-            Form = new Form1();
-            Form.Shown += (s, e) => shown.Set();
-            Application.Run(Form);
-        });
-        thread.SetApartmentState(ApartmentState.STA);
-        thread.Start();
-        shown.Wait();
+            var form = new Form1();
+            form.Show();
+            return form;
+        }));
         WaitForLog("Playwrightの初期化が完了しました");
     }
 
@@ -48,6 +63,6 @@ public sealed class FormHost : IDisposable
     public void Dispose()
     {
         Form.Invoke(new Action(Form.Close));
-        thread.Join();
+        Runner.pww.DisposeAsync().AsTask().Wait();
     }
 }
