@@ -10,6 +10,9 @@ if ! dpkg -s $packages >/dev/null 2>&1; then
     apt-get install -y --no-install-recommends $packages
 fi
 
+# GPUの無いXvfbでは、DebianのchromiumがGPUラスタライズを試みて、表示したウィンドウのスクリーンショットに失敗することがあります
+echo 'export CHROMIUM_FLAGS="$CHROMIUM_FLAGS --disable-gpu"' > /etc/chromium.d/no-gpu
+
 dotnet build src/WebTesterPlaywright.csproj
 
 # Playwright自身のブラウザはダウンロードできないため、ビルドされた browsers.json のリビジョンの場所へ chromium を置きます

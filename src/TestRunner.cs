@@ -341,6 +341,9 @@ internal class TestRunner
                         // can reach them without a lookup.
                         browser = pww.browsers["main"].browser;
                         page = pww.browsers["main"].page;
+                        // A target of an earlier case belongs to its closed page, so each case starts
+                        // without one.
+                        currentLocator = null;
                     }
 
                     // ■アクションの実行

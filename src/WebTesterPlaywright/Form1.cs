@@ -118,6 +118,7 @@ namespace WebTesterPlaywright
                 if (fbd.ShowDialog() == DialogResult.OK)
                 {
                     this.evdFolderPath = fbd.SelectedPath;
+                    this.button3.Text = this.evdFolderPath;
                 }
             }
 

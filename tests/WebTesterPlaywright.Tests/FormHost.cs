@@ -44,11 +44,26 @@ public sealed class FormHost : IDisposable
 
     internal TestRunner Runner => (TestRunner)typeof(Form1).GetField("tr", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
 
+    public bool ExcelIsOpen => typeof(ExcelWrapper).GetField("application").GetValue(Runner.excelSpec) != null;
+
     public T Ui<T>(Func<T> func) => (T)Form.Invoke(func);
 
     public Control Find(string name) => Ui(() => Form.Controls.Find(name, true)[0]);
 
     public string Log => Ui(() => Find("textBoxLog").Text);
+
+    public void Click(string button) => Ui(() => { ((Button)Find(button)).PerformClick(); return 0; });
+
+    /// <summary>[開始]を押し、実行の終わりにExcelが閉じられるまで待ちます</summary>
+    public void Start(string specFilePath, string evdFolderPath, bool untilEnd = true)
+    {
+        Form.specFilePath = specFilePath;
+        Form.evdFolderPath = evdFolderPath;
+        Form.workIsVisible = false;
+        Form.timeoutMs = 1000;
+        Click("button1");
+        if (untilEnd) WaitForLog("仕様書のエクセルを閉じました", 120000);
+    }
 
     public void WaitForLog(string text, int timeoutMs = 30000)
     {
