@@ -27,6 +27,4 @@ root="${PLAYWRIGHT_BROWSERS_PATH:-${XDG_CACHE_HOME:-$HOME/.cache}/ms-playwright}
 mkdir -p "$root/chromium-$rev/$full" "$root/chromium_headless_shell-$rev/$shell"
 ln -sf /usr/bin/chromium "$root/chromium-$rev/$full/chrome"
 ln -sf /usr/bin/chromium "$root/chromium_headless_shell-$rev/$shell/chrome-headless-shell"
-# インストール済みの印(ダウンロードし直さないように)
-touch "$root/chromium-$rev/INSTALLATION_COMPLETE" "$root/chromium_headless_shell-$rev/INSTALLATION_COMPLETE"
 echo "chromium を $root へリンクしました(リビジョン $rev)"
