@@ -69,27 +69,40 @@ internal class TestRunner
     public TaskCompletionSource<bool>? tcs = null;
 
     /// <summary>
+    /// Playwrightの初期化のタスク(ブラウザを開く前に完了を待ちます)
+    /// </summary>
+    public Task initPlaywrightTask;
+
+    /// <summary>
     /// TestRunnerクラスのコンストラクタ
     /// </summary>
     /// <param name="form">Formクラスのインスタンスへの参照</param>
     public TestRunner(Form1 form)
     {
-        // The constructor returns before Playwright has finished opening, because the async void
-        // method below is started but not awaited.
+        // The constructor returns before Playwright has finished opening; browsers are opened only
+        // after initPlaywrightTask completes.
         this.form = form;
-        InitPlaywrightWithLog();
+        initPlaywrightTask = InitPlaywrightWithLog();
     }
 
     /// <summary>
     /// Playwrightを初期化し、ログへの書き込みも行います
+    /// <br />
+    /// 例外はスローしません
     /// </summary>
-    private async void InitPlaywrightWithLog()
+    private async Task InitPlaywrightWithLog()
     {
-        // Any exception from OpenAsync escapes this async void method and cannot be caught by the
-        // caller.
         form.Log("Playwrightを初期化しています");
-        await pww.OpenAsync();
-        form.Log("Playwrightの初期化が完了しました");
+        try
+        {
+            await pww.OpenAsync();
+            form.Log("Playwrightの初期化が完了しました");
+        }
+        catch (Exception ex)
+        {
+            // 失敗はログに残し、ブラウザを開く時に「初期化が未完了」のエラーとして扱われる
+            form.Log("Playwrightの初期化に失敗しました|" + ex.Message);
+        }
     }
 
     /// <summary>
@@ -334,6 +347,7 @@ internal class TestRunner
                     // ■ブラウザを開く
                     {
                         form.Log("ブラウザ(" + form.engineName + ")を開いています");
+                        await initPlaywrightTask;
                         // A fresh "main" browser is opened for every case, so cookies and page
                         // state do not carry over between cases.
                         await pww.OpenBrowserAsync("main", !form.workIsVisible, form.engineName, form.browserSizeX, form.browserSizeY);
@@ -492,7 +506,7 @@ internal class TestRunner
                     string actionText = actionTemplates[actionKey];
 
                     ActionResult actionResult = await ExecuteAction(actionText);
-                    result = new StepResult(actionResult.Label, actionResult.Detail);
+                        result = new StepResult(actionResult.Label, actionResult.Detail);
 
                 }
                 else

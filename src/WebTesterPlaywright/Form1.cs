@@ -271,6 +271,7 @@ namespace WebTesterPlaywright
             // Errors are logged here instead of escaping the async void handler.
             try
             {
+                await tr.initPlaywrightTask;
                 await tr.pww.OpenBrowserAsync("test", false, this.engineName, this.browserSizeX, this.browserSizeY);
                 Log("確認用のブラウザを開きました");
             }

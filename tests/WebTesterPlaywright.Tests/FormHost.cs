@@ -31,7 +31,8 @@ public sealed class FormHost : IDisposable
 
     public Form1 Form { get; }
 
-    public FormHost()
+    /// <param name="waitForPlaywright">falseのときはPlaywrightの初期化を待たずに返ります</param>
+    public FormHost(bool waitForPlaywright = true)
     {
         Form = (Form1)UiThread.Invoke(new Func<Form1>(() =>
         {
@@ -39,7 +40,7 @@ public sealed class FormHost : IDisposable
             form.Show();
             return form;
         }));
-        WaitForLog("Playwrightの初期化が完了しました");
+        if (waitForPlaywright) WaitForLog("Playwrightの初期化が完了しました");
     }
 
     internal TestRunner Runner => (TestRunner)typeof(Form1).GetField("tr", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
