@@ -65,14 +65,14 @@ public class ExcelWrapper
             application = null;
         }
 
-        // Collecting twice lets finalizers of leftover COM wrappers (such as the cached
-        // worksheets) run so the Excel process can exit.
-        GC.Collect();
-        GC.WaitForPendingFinalizers();
-        GC.Collect();
-        GC.WaitForPendingFinalizers();
-
+        // The cached worksheets are let go first, so collecting twice lets finalizers of leftover
+        // COM wrappers (such as those worksheets) run and the Excel process can exit.
         Sheets.Clear();
+
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
     }
 
     public void Save()

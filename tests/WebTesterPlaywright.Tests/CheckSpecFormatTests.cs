@@ -83,4 +83,26 @@ public class CheckSpecFormatTests : IDisposable
         Assert.Contains("エクセルが読み取り専用で開かれました。実際のテスト開始時は", host.Log);
         Assert.Contains("仕様書のチェックが完了しました。問題はありません。", host.Log);
     }
+
+    [Fact]
+    public void 閉じるときには開いていたシートへの参照が放されている()
+    {
+        var excel = new ExcelWrapper();
+        string path = Spec.Write(Path.Combine(dir, "close.xlsx"), new[] { ("T1", "click()", (string)null) });
+        // Monoはスタックを保守的に走査するため、シートに触れるのは終わるスレッドの中だけにする
+        WeakReference sheet = null;
+        var open = new Thread(() =>
+        {
+            excel.Open(path, false);
+            var sheets = (System.Collections.IDictionary)typeof(ExcelWrapper).GetProperty("Sheets").GetValue(excel);
+            sheet = new WeakReference(sheets["ケース"]);
+        });
+        open.Start();
+        open.Join();
+
+        excel.Close();
+
+        // Close の中の回収で、辞書に残したシートのラッパーも片付けられている
+        Assert.False(sheet.IsAlive);
+    }
 }
