@@ -58,12 +58,14 @@ namespace WebTesterPlaywright
         {
             button1.Enabled = false;
             button4.Enabled = true;
+            button5.Enabled = false;
         }
 
         public void EnableButtonsForStop()
         {
             button1.Enabled = true;
             button4.Enabled = false;
+            button5.Enabled = true;
         }
 
         private async void button1_Click(object sender, EventArgs e)
@@ -212,7 +214,8 @@ namespace WebTesterPlaywright
         private void button4_Click(object sender, EventArgs e)
         {
             tr.StopTests();
-            EnableButtonsForStop();
+            // 開始ボタンは実行が終わってから(button1_Clickで)戻す
+            button4.Enabled = false;
         }
 
         public void EnableResumeButton(bool isAvailable)

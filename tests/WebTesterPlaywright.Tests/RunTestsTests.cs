@@ -79,12 +79,13 @@ public class RunTestsTests : IDisposable
     }
 
     [Fact]
-    public void 停止を押すと次のケースの前で止まり_Excelが閉じられる()
+    public void 実行中の形式チェックは効かず_停止を押すと次のケースの前で止まり_Excelが閉じられる()
     {
         string path = Write(("T1", "wait(\"1500\")", null), ("T2", "wait(\"1\")", null), ("T3", "wait(\"1\")", null));
 
         host.Start(path, evd, untilEnd: false);
         host.WaitForLog("ステップを実行|wait(\"1500\")");
+        host.Click("button5");
         host.Click("button4");
         host.WaitForLog("仕様書のエクセルを閉じました");
 
