@@ -29,6 +29,11 @@ internal class TestRunner
     private Dictionary<string, string> actionTemplates = new Dictionary<string, string>();
 
     /// <summary>
+    /// 展開中(ネストの途中)のアクションテンプレート名
+    /// </summary>
+    private HashSet<string> nestedActionKeys = new HashSet<string>();
+
+    /// <summary>
     /// ターゲット要素が未定のエラー結果
     /// </summary>
     private StepResult stepResultLocatorIsNull = new StepResult("ERROR", "要素が選択されていません");
@@ -162,9 +167,15 @@ internal class TestRunner
             {
                 string actionText = actionTemplates[actionKey];
 
+                // 展開中のアクションを再び指す(循環している)場合は、無限に再帰しないようNGとする
+                if (nestedActionKeys.Add(actionKey) == false)
+                {
+                    return new CheckStepResult("NG", "アクションテンプレートが循環して参照されています|" + actionKey);
+                }
                 // This recursion follows nested templates to any depth and validates each one with
                 // the same rules.
                 CheckActionResult actionResult = CheckAction(actionText);
+                nestedActionKeys.Remove(actionKey);
                 result = new CheckStepResult(actionResult.Label, actionResult.Detail);
             }
             else
@@ -505,8 +516,14 @@ internal class TestRunner
                 {
                     string actionText = actionTemplates[actionKey];
 
+                    // 展開中のアクションを再び指す(循環している)場合は、無限に再帰しないよう例外とする
+                    if (nestedActionKeys.Add(actionKey) == false)
+                    {
+                        throw new Exception("循環して参照されているアクションテンプレートのキー" + "|" + actionKey);
+                    }
                     ActionResult actionResult = await ExecuteAction(actionText);
-                        result = new StepResult(actionResult.Label, actionResult.Detail);
+                    nestedActionKeys.Remove(actionKey);
+                    result = new StepResult(actionResult.Label, actionResult.Detail);
 
                 }
                 else
