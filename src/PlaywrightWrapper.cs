@@ -42,7 +42,8 @@ public class PlaywrightWrapper : IAsyncDisposable
         await page.SetViewportSizeAsync(sizeX, sizeY);
 
         var wrapper = new PlaywrightBrowserWrapper(browser, context, page);
-        // Reusing a name replaces the entry without closing the previous browser.
+        // Reusing a name closes the previous browser and replaces the entry.
+        await CloseBrowserAsync(name);
         browsers[name] = wrapper;
         return wrapper;
     }
